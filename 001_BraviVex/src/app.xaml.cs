@@ -1,0 +1,11 @@
+using System.Windows;
+using System.Windows.Markup;
+using System.Windows.Threading;
+
+namespace BraviVex {
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application {
+    }
+}
