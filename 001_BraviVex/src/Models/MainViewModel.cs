@@ -286,7 +286,7 @@ namespace BraviVex.Models
                             Mode = (string)cur[2], // Режим
                             FREQUENCY = (float)cur[3], // Частота
                             NOISE = (int)cur[4], // Помехи %
-                            MSR_PARAM = (string)cur[5], // Параметр
+                            MSR_PARAM = cur[5] as string, // Параметр
                             Comment = cur[6] as string // Комментарий
                         };
                     }
