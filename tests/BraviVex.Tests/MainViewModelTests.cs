@@ -45,7 +45,8 @@ namespace BraviVex.Tests
                 ServerType = FbServerType.Embedded,
                 UserID = "SYSDBA",
                 Password = "masterkey",
-                ClientLibrary = "libfbclient.so.2"
+                ClientLibrary = "libfbclient.so.2",
+                Pooling = false
             }.ToString();
             FbConnection.CreateDatabase(connectionString);
             try
@@ -71,7 +72,6 @@ namespace BraviVex.Tests
             }
             finally
             {
-                FbConnection.ClearAllPools();
                 FbConnection.DropDatabase(connectionString);
             }
         }
