@@ -97,8 +97,7 @@ namespace BraviVex.Models
         private void CmdActLoad(object obj)
         {
             var openFileDialog = new OpenFileDialog { Filter = "Файлы проектов|*.fdb" };
-            bool? fileDialogResult = openFileDialog.ShowDialog();
-            if (fileDialogResult != true)
+            if (openFileDialog.ShowDialog() != true)
                 return;
 
             // The tables are cleared only after a file is chosen, so cancelling the dialog keeps
@@ -129,8 +128,7 @@ namespace BraviVex.Models
         private void CmdActSave(object obj)
         {
             var saveFileDialog = new SaveFileDialog { Filter = "Электронные таблицы|*.xlsx" };
-            bool? fileDialogResult = saveFileDialog.ShowDialog();
-            if (fileDialogResult != true) return;
+            if (saveFileDialog.ShowDialog() != true) return;
 
             bool operationResult;
 
